@@ -48,6 +48,11 @@ namespace Twins1.Tests
 			return ((Control)Get(main, name)).Text;
 		}
 
+		string[] Board()
+		{
+			return new[] { Label("lblBeginer"), Label("lblEasy"), Label("lblExpert") };
+		}
+
 		void Start()
 		{
 			main = new Form1();
@@ -112,7 +117,7 @@ namespace Twins1.Tests
 			Assert.Equal("找朋友 试用版", Label("lblVersion"));
 			Assert.True(((Control)Get(main, "btnReg")).Visible);
 			Assert.NotNull(((PictureBox)Get(main, "pictureBox1")).Image);
-			Assert.Equal(new[] { "入门：9999", "简单：9999", "挑战：9999" }, new[] { Label("lblBeginer"), Label("lblEasy"), Label("lblExpert") });
+			Assert.Equal(new[] { "入门：9999", "简单：9999", "挑战：9999" }, Board());
 		}
 
 		[Theory]
@@ -127,7 +132,7 @@ namespace Twins1.Tests
 			Assert.Equal("找到" + cards / 2 + "对", game.Text);
 			Assert.Equal(new[] { "恭喜！您一共用时：0秒" }, messages);
 			Assert.Equal(best, Label(label));
-			Assert.Equal(1, new[] { "lblBeginer", "lblEasy", "lblExpert" }.Count(name => Label(name).EndsWith("：0")));
+			Assert.Equal(1, Board().Count(text => text.EndsWith("：0")));
 		}
 
 		[Fact]
@@ -202,7 +207,7 @@ namespace Twins1.Tests
 		{
 			File.WriteAllText(RecordFile, "30\n40\n50\nabc\n");
 			Start();
-			Assert.Equal(new[] { "入门：30", "简单：40", "挑战：50" }, new[] { Label("lblBeginer"), Label("lblEasy"), Label("lblExpert") });
+			Assert.Equal(new[] { "入门：30", "简单：40", "挑战：50" }, Board());
 			ClickModal("btnBeginer", ClickPairs);
 			main.Close();
 			Assert.Equal(new[] { "0", "40", "50", "abc" }, File.ReadAllLines(RecordFile));
