@@ -363,6 +363,7 @@ namespace Twins1
 			AppConf.ROW = 6;
 			Form2 frm = new Form2();
 			frm.ShowDialog();
+			frm.Dispose();
 			// Form2 writes best times straight into the static AppRec, so the labels are refreshed
 			// once the dialog closes.
 			lblBeginer.Text = "入门："+AppRec.BEGINERSCORE;
@@ -381,6 +382,7 @@ namespace Twins1
 			AppConf.ROW = 5;
 			Form2 frm = new Form2();
 			frm.ShowDialog();
+			frm.Dispose();
 			lblBeginer.Text = "入门："+AppRec.BEGINERSCORE;
 			lblEasy.Text = "简单："+AppRec.EASYSCORE;
 			lblExpert.Text = "挑战："+AppRec.EXPERTSCORE;
@@ -405,6 +407,7 @@ namespace Twins1
 
 			Form2 frm = new Form2();
 			frm.ShowDialog();
+			frm.Dispose();
 			lblBeginer.Text = "入门："+AppRec.BEGINERSCORE;
 			lblEasy.Text = "简单："+AppRec.EASYSCORE;
 			lblExpert.Text = "挑战："+AppRec.EXPERTSCORE;

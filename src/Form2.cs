@@ -46,6 +46,11 @@ namespace Twins1
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
+			if( disposing )
+			{
+				timer1.Dispose();
+				imageList1.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 
@@ -177,7 +182,7 @@ namespace Twins1
 		{
 			if(!isOK2Click)
 				return;
-			isOK2Click = true;
+			isOK2Click = false;
 
 			//启动计数器
 			if(!timer1.Enabled)

@@ -127,8 +127,9 @@ namespace Twins1.Tests
 		public void EachLevelPlaysToTheTimeMessage(string button, int cards, string label, string best)
 		{
 			Start();
-			Form2 game = ClickModal(button, ClickPairs);
-			Assert.Equal(cards, game.Controls.Count);
+			int count = 0;
+			Form2 game = ClickModal(button, g => { count = g.Controls.Count; ClickPairs(g); });
+			Assert.Equal(cards, count);
 			Assert.Equal("找到" + cards / 2 + "对", game.Text);
 			Assert.Equal(new[] { "恭喜！您一共用时：0秒" }, messages);
 			Assert.Equal(best, Label(label));
@@ -154,6 +155,11 @@ namespace Twins1.Tests
 				Assert.Equal(back, face(a));
 				turn(a, other);
 				Assert.Equal(new[] { back, back }, new[] { face(a), face(other) });
+				// 不成对时 DoEvents 期间到来的点击被忽略
+				int third = Array.FindIndex(map, v => v != map[0] && v != map[other]);
+				game.BeginInvoke((Action)(() => Click(Card(game, third))));
+				turn(a, other);
+				Assert.Equal(new[] { back, back, back }, new[] { face(a), face(other), face(third) });
 				turn(a, partner);
 				Assert.NotEqual(back, face(a));
 				Assert.Equal(face(a), face(partner));
@@ -161,9 +167,15 @@ namespace Twins1.Tests
 				turn(a, a);
 				Assert.NotEqual(back, face(a));
 				Assert.Equal("找到1对", game.Text);
-				// Dispose 不停 timer1，不停的话它会在之后的测试里弹出试玩消息
-				((Timer)Get(game, "timer1")).Stop();
 			}
+		}
+
+		[Fact]
+		public void ClosingAGameMidwayStopsItsTimer()
+		{
+			Start();
+			Form2 game = ClickModal("btnBeginer", g => { Click(Card(g, 0)); g.Close(); });
+			Assert.False(((Timer)Get(game, "timer1")).Enabled);
 		}
 
 		[Fact]
