@@ -117,24 +117,23 @@ namespace Twins1
 			this.Height = Form1.AppConf.ROW * 40 + 60 ;
 
 			//声明变量
-			int row = Form1.AppConf.COL;
-			// row takes COL and col takes ROW, so j runs across the columns and i down the rows.
-			int col = Form1.AppConf.ROW;
+			int cols = Form1.AppConf.COL;
+			int rows = Form1.AppConf.ROW;
 
-			this.iMap = new int[row*col];	//用于记录每个PIC的值
-			this.isFind = new bool[row*col];	//用于记录单个图片是否被找到
-			System.Windows.Forms.PictureBox[ ,] pic = new System.Windows.Forms.PictureBox[row,col];
+			this.iMap = new int[cols*rows];	//用于记录每个PIC的值
+			this.isFind = new bool[cols*rows];	//用于记录单个图片是否被找到
+			System.Windows.Forms.PictureBox[ ,] pic = new System.Windows.Forms.PictureBox[cols,rows];
 			//在窗口上添加PICTURE BOX控件，每个PIC大小为40X40
 			//并且设置text属性为其在窗口中的序号
-			for(int i=0; i<col; i++)
+			for(int i=0; i<rows; i++)
 			{
-				for(int j=0;j<row;j++)
+				for(int j=0;j<cols;j++)
 				{
 					pic[j,i] = new PictureBox();
 					pic[j,i].Image = imageList1.Images[0];
 					// The card's index is kept in Text, and Pic_Click reads it back to find its
 					// value in iMap.
-					pic[j,i].Text = Convert.ToString(j+(i*row));
+					pic[j,i].Text = Convert.ToString(j+(i*cols));
 					pic[j,i].Width = 40;  pic[j,i].Height = 40;
 					this.Controls.Add(pic[j,i]);
 					pic[j,i].Left = pic[j,i].Width * j;
@@ -142,8 +141,8 @@ namespace Twins1
 					//为每个PIC添加单击事件
 					pic[j,i].Click += new System.EventHandler(this.Pic_Click); 
 					//每个PIC赋值为其序号除以2的整数部分
-					this.iMap[j+(i*row)] = (j+(i*row))/2;
-					this.isFind[j+(i*row)] = false ;
+					this.iMap[j+(i*cols)] = (j+(i*cols))/2;
+					this.isFind[j+(i*cols)] = false ;
 				}
 			}
 
@@ -152,11 +151,11 @@ namespace Twins1
 			// Each swap only exchanges two values, so every value still appears exactly twice.
 			Random ran = new Random(Environment.TickCount);
 			//打乱PIC的位置，实质是打乱PIC的值
-			for(int i=0;i<row*col;i++)
+			for(int i=0;i<cols*rows;i++)
 			{
 				// Cell i holds value i / 2, so cells 0 and 1 share 0. Expert has 42 cards with
 				// values 0 to 20, shown as images 1 to 21, while image 0 is the card back.
-				Tmp1 = ran.Next(row*col);
+				Tmp1 = ran.Next(cols*rows);
 				Tmp2 = iMap[Tmp1];
 				iMap[Tmp1] = iMap[i];
 				iMap[i] =Tmp2;
