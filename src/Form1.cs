@@ -39,8 +39,8 @@ namespace Twins1
 
 		//全局变量
 		//-------------------全局变量
-		public static Form1.APPCONFIG AppConf;
-		public static Form1.APPRECORD AppRec;
+		public static APPCONFIG AppConf;
+		public static APPRECORD AppRec;
 		private System.Windows.Forms.Button btnReg;
 		private System.Windows.Forms.PictureBox pictureBox1;
 		private System.Windows.Forms.Label lblVersion;
